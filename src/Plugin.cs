@@ -52,6 +52,6 @@ public class Plugin : BaseUnityPlugin
     private void OnDestroy()
     {
         // Null-conditional because Awake may not have finished before OnDestroy.
-        _harmony?.UnpatchSelf();
+        _harmony?.UnpatchAll(PluginGuid);
     }
 }
