@@ -58,11 +58,7 @@ public class JobTests : IDisposable
             chest.GetInventory().AddItem(Item("Stone", 50));
         }
 
-        if (wood > 0)
-        {
-            chest.GetInventory().AddItem(Item("$item_wood", wood));
-        }
-
+        chest.GetInventory().AddItem(Item("$item_wood", wood));
         return chest;
     }
 
